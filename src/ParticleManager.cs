@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ParticleManager : MonoBehaviour
+{
+    public void OnParticleSystemStopped()
+    {
+        Destroy(gameObject);
+    }
+}

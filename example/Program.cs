@@ -46,7 +46,7 @@ public static class Game
         gm.levelCompetedPanel = Make("LevelCompleted", null, 0, 0, 0, false);
         gm.rateUsPopup = Make("RateUs", null, 0, 0, 0, false);
         gm.bombImage = Make("Bomb", null, 0, 0, 0, false).AddComponent<Image>();
-        gm.shapeList = new List<Shape>
+        gm.shapeList = new()
         {
             Shape<Shape>("Dot", 0, 0),
             Shape<Shape>("Line", -0.5f, 0, 0, 0, 0.5f, 0),
@@ -57,10 +57,10 @@ public static class Game
         cross.animationType = AnimationType.ROTATE;
         var bars = Shape<ActiveShape>("Bars");
         bars.animationType = AnimationType.UP_DOWN;
-        bars.toGoUpList = new List<Transform> { Row(bars, 2.75f) };
-        bars.toGoDownList = new List<Transform> { Row(bars, -2.25f) };
-        gm.activeShapeList = new List<ActiveShape> { cross, bars };
-        gm.colorList = new List<Color> { new Color(1, 0, 0), new Color(0, 0, 1), new Color(0, 1, 0) };
+        bars.toGoUpList = new() { Row(bars, 2.75f) };
+        bars.toGoDownList = new() { Row(bars, -2.25f) };
+        gm.activeShapeList = new() { cross, bars };
+        gm.colorList = new() { new Color(1, 0, 0), new Color(0, 0, 1), new Color(0, 1, 0) };
         gm.blockMaterial = new Material();
         gm.particleMaterial = new Material();
         var hit = Make("HitParticle", null, 0, 0, 0, false);
@@ -70,7 +70,7 @@ public static class Game
         gm.confettiPs.duration = 2;
         Make("AdManager").AddComponent<AdManager>();
 
-        buttons = new Dictionary<string, (GameObject, Action)>
+        buttons = new()
         {
             ["next"] = (gm.levelCompetedPanel, gm.levelCompletedPanelClicked),
             ["rate"] = (gm.rateUsPopup, gm.rateusClicked),

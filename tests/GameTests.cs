@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 // Each test starts the game in a folder of its own and plays it through the example's commands.
 public class GameTests
 {
-    StringWriter output = new StringWriter();
+    StringWriter output = new();
 
     public GameTests()
     {

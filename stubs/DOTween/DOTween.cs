@@ -24,7 +24,7 @@ namespace DG.Tweening
 
     public class Tweener
     {
-        static List<Tweener> all = new List<Tweener>();
+        static List<Tweener> all = new();
         Transform target;
         Vector3 from, to;
         float duration, elapsed;

@@ -9,11 +9,11 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        internal static List<GameObject> objects = new List<GameObject>();
-        internal static List<Object> doomed = new List<Object>();
-        internal static List<(MonoBehaviour owner, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
-        internal static List<(MonoBehaviour owner, IEnumerator routine)> routines = new List<(MonoBehaviour, IEnumerator)>();
-        static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+        internal static List<GameObject> objects = new();
+        internal static List<Object> doomed = new();
+        internal static List<(MonoBehaviour owner, string method, float due)> invokes = new();
+        internal static List<(MonoBehaviour owner, IEnumerator routine)> routines = new();
+        static HashSet<(Collider, Collider)> contacts = new();
         static double now;
 
         public static int FrameRate => Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;

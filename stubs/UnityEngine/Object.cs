@@ -89,7 +89,7 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
-        internal List<Component> components = new List<Component>();
+        internal List<Component> components = new();
         bool active = true;
         public int layer;
 
@@ -134,7 +134,7 @@ namespace UnityEngine
     public class Transform : Component, IEnumerable
     {
         Transform up;
-        List<Transform> children = new List<Transform>();
+        List<Transform> children = new();
         public Vector3 localPosition;
         public Vector3 localEulerAngles;
 

@@ -46,7 +46,7 @@ namespace UnityEngine
         public static Vector3 mousePosition;
         public static bool touching;
         internal static bool wasTouching;
-        public static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        public static readonly HashSet<KeyCode> keys = new();
 
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
 

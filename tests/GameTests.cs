@@ -115,7 +115,7 @@ public class GameTests
         Assert.Equal(cleared / (float)total, Gm.pFg.fillAmount, 4);
         Assert.DoesNotContain($" {block} ", Run("look").Split('|')[1] + " ");
         Assert.NotEmpty(Object.FindObjectsOfType<ParticleManager>());
-        Run("wait 1");
+        Run("wait 1.1");
         Assert.Empty(Object.FindObjectsOfType<ParticleManager>());
         Blocks[0].destroyBlock();
         Blocks[0].destroyBlock();

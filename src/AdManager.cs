@@ -72,7 +72,7 @@ public class AdManager : MonoBehaviour
     {
         timeCheck = false;
         CancelInvoke("timeCheckActivate");
-        Invoke("timeCheckActivate", (float)delayTime);
+        Invoke("timeCheckActivate", delayTime);
 
     }
     void timeCheckActivate()

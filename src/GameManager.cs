@@ -140,8 +140,7 @@ public class GameManager : MonoBehaviour
     {
         foreach (Shape s in generatedShapeList)
         {
-            var arr = s.transform.GetComponentsInChildren<Block>();
-            foreach (Block b in arr)
+            foreach (Block b in s.transform.GetComponentsInChildren<Block>())
             {
                 if (b != null)
                 {
